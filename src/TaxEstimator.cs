@@ -264,10 +264,10 @@ namespace IxneFen.Classes
 					else if (TaxableIncomeValue <= 9850)
 						RetVal = 275m + (TaxableIncomeValue - 2750) * .24m;
 					else if (TaxableIncomeValue <= 13450)
-						RetVal = 1978.76m + (TaxableIncomeValue - 9850) * .35m;
+						RetVal = 1979m + (TaxableIncomeValue - 9850) * .35m;
 					else
 						// over 13450
-						RetVal = 3238.41m + (TaxableIncomeValue - 13450) * .37m;
+						RetVal = 3239m + (TaxableIncomeValue - 13450) * .37m;
 					break;
 			}
 			return RetVal;
