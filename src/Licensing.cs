@@ -897,6 +897,8 @@ namespace IxneFen.Classes
 
 					}
 				}
+				else
+					((RequestState20)result.AsyncState).Request.EndGetResponse(result).Close();
 			}
 			catch
 			{

@@ -80,10 +80,9 @@ namespace IxneFen.Classes.Tests
             SharedGlobals.WriteRegistry("LicenseKey", new string('A', 64));
             SharedGlobals.AppIndex = "5";
             SharedGlobals.DiagnosticMode = true;
-            var captions = Dialogs.Answer(() => Licensing.CheckMTLicensing(), Dialogs.Close);
+            Dialogs.Answer(() => Licensing.CheckMTLicensing(), Dialogs.Close("Damaged License Key"), Dialogs.Click("Send Bug Report", "btnClose"));
             SharedGlobals.DiagnosticMode = false;
 
-            Assert.Equal(new[] { "Damaged License Key", "Send Bug Report" }, captions);
             Assert.Equal("none", SharedGlobals.ReadRegistry("LicenseKey", "none"));
             Assert.Contains("ClearKey was reset.", SharedGlobals.DebugLog);
             Assert.True(SharedGlobals.DemoMode);

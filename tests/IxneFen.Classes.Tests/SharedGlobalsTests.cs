@@ -110,16 +110,17 @@ namespace IxneFen.Classes.Tests
         public void InputBoxReturnsTheTypedTextOrNothingWhenCancelled()
         {
             string answer = null;
-            var captions = Dialogs.Answer(() => answer = SharedGlobals.InputBox("Code?", "Unlock", "draft"), f =>
+            string shown = null;
+            Dialogs.Answer(() => answer = SharedGlobals.InputBox("Code?", "Unlock", "draft"), Dialogs.On("Unlock", f =>
             {
-                Assert.Equal("draft", Dialogs.Find<TextBox>(f, "txtInput").Text);
+                shown = Dialogs.Find<TextBox>(f, "txtInput").Text;
                 Dialogs.Find<TextBox>(f, "txtInput").Text = "OPEN";
                 Dialogs.Find<Button>(f, "btnOK").PerformClick();
-            });
-            Assert.Equal(new[] { "Unlock" }, captions);
+            }));
+            Assert.Equal("draft", shown);
             Assert.Equal("OPEN", answer);
 
-            Dialogs.Answer(() => answer = SharedGlobals.InputBox("Code?", "Unlock"), f => Dialogs.Find<Button>(f, "btnCancel").PerformClick());
+            Dialogs.Answer(() => answer = SharedGlobals.InputBox("Code?", "Unlock"), Dialogs.Click("Unlock", "btnCancel"));
             Assert.Equal("", answer);
         }
     }

@@ -27,6 +27,7 @@ namespace IxneFen.Classes.Tests
             SharedGlobals.DebugLog = "";
             SharedGlobals.HardStop = false;
             SharedGlobals.DiagnosticMode = false;
+            SharedGlobals.NoSSL = false;
             SharedGlobals.ClearSessionLog();
         }
 
@@ -39,28 +40,61 @@ namespace IxneFen.Classes.Tests
     }
 
     /// <summary>
-    /// Answers modal dialogs the way a person would, from a timer that ticks inside their modal loop.
+    /// Answers modal dialogs the way a person would, from a timer that ticks inside their modal loops.
     /// </summary>
     public static class Dialogs
     {
-        /// <summary>
-        /// Runs action; each modal dialog it opens is handed to answer. Returns the dialogs' captions.
-        /// </summary>
-        public static List<string> Answer(Action action, Action<Form> answer)
+        public class Step
         {
-            List<string> captions = new List<string>();
-            HashSet<Form> seen = new HashSet<Form>();
-            Timer timer = new Timer { Interval = 100 };
+            public Func<Form, bool> When;
+            public Action<Form> Act;
+        }
+
+        /// <summary>
+        /// When the topmost dialog has this caption, act on it.
+        /// </summary>
+        public static Step On(string caption, Action<Form> act)
+        {
+            return new Step { When = f => f.Text == caption, Act = act };
+        }
+
+        public static Step Close(string caption)
+        {
+            return On(caption, f => f.Close());
+        }
+
+        public static Step Click(string caption, string button)
+        {
+            return On(caption, f => Find<Button>(f, button).PerformClick());
+        }
+
+        /// <summary>
+        /// Runs action and takes the steps in order, each once the topmost dialog matches it. A step
+        /// is counted before it acts, so the next one can answer a dialog that it opens. Fails when a
+        /// step is left over; after 20 seconds without progress the dialogs are closed.
+        /// </summary>
+        public static void Answer(Action action, params Step[] steps)
+        {
+            int next = 0;
+            string last = "";
+            DateTime deadline = DateTime.Now.AddSeconds(20);
+            Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                if (top == null)
+                    return;
+                last = top.Text;
+                if (next < steps.Length && steps[next].When(top))
                 {
-                    if (f.Modal && f.Visible && seen.Add(f))
-                    {
-                        captions.Add(f.Text);
-                        answer(f);
-                    }
+                    deadline = DateTime.Now.AddSeconds(20);
+                    // Posted, not run in the tick: a timer does not tick again until its tick
+                    // returns, and the step may open a dialog that a later step answers.
+                    Step step = steps[next++];
+                    top.BeginInvoke((MethodInvoker)(() => step.Act(top)));
                 }
+                else if (DateTime.Now > deadline)
+                    top.Close();
             };
             timer.Start();
             try
@@ -71,12 +105,7 @@ namespace IxneFen.Classes.Tests
             {
                 timer.Dispose();
             }
-            return captions;
-        }
-
-        public static void Close(Form f)
-        {
-            f.Close();
+            Assert.True(next == steps.Length, "dialog step " + next + " of " + steps.Length + " was not reached; the last dialog was " + last);
         }
 
         public static T Find<T>(Control parent, string name) where T : Control
