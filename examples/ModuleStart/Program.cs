@@ -20,8 +20,6 @@ namespace IxneFen.Examples
             SharedGlobals.ProductSubVersion = "0";
             SharedGlobals.AppStartPath = Application.StartupPath;
             SharedGlobals.AppLocalDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\IxneFen";
-            // The web services stand-in answers plain http only.
-            SharedGlobals.NoSSL = true;
 
             Licensing.CheckMTLicensing();
 

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
@@ -11,18 +13,19 @@ namespace IxneFen.Classes.Tests
 {
     /// <summary>
     /// The licence check as a module calls it, with the licensing wizard on the browser engine
-    /// stand-in and the web services stand-in (reached through http_proxy=http://127.0.0.1:8642).
+    /// stand-in and the web services stand-in (reached through http_proxy=http://127.0.0.1:8642), over
+    /// https as the code asks, which the stand-in serves once its certificate is trusted.
     /// </summary>
     public class LicensingWizardTests : IsolatedTest
     {
-        static readonly string BugReports = Path.Combine(Path.GetTempPath(), "ixnefen-bugreports-" + Guid.NewGuid().ToString("N") + ".txt");
+        static readonly string ServiceRecords = Path.Combine(Path.GetTempPath(), "ixnefen-web-services-" + Guid.NewGuid().ToString("N") + ".txt");
         const string Wizard = "IxneFen Licensing Wizard", Registration = "Registration Information", ProductKeyScreen = "Enter your Product Key...";
         const string StillExpired = "Licensing Still Expired";
 
         static LicensingWizardTests()
         {
             Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", "webkit");
-            IxneFen.WebServices.WebServices.Start(8642, BugReports);
+            IxneFen.WebServices.WebServices.Start(8642, ServiceRecords);
         }
 
         public LicensingWizardTests()
@@ -30,7 +33,6 @@ namespace IxneFen.Classes.Tests
             SharedGlobals.AppIndex = "5";
             SharedGlobals.ProductVersion = "1";
             SharedGlobals.ProductSubVersion = "0";
-            SharedGlobals.NoSSL = true;
             SharedGlobals.VeilRegistryEntry = "";
             SharedGlobals.VeilReleaseCode = "";
         }
@@ -107,14 +109,39 @@ namespace IxneFen.Classes.Tests
         [Fact]
         public void WithTheServerUnreachableTheWizardOffersOfflineActivation()
         {
-            SharedGlobals.NoSSL = false;
-            Answer(CheckLicence,
-                Click(Wizard, "cmd2"),
-                On(Registration, f => Register(f, true)),
-                Click(ProductKeyScreen, "cmd2"),
-                Click("Could Not Connect to the Licensing Server", "cmd0"),
-                Close(StillExpired));
+            // A proxy port where nothing listens.
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+            try
+            {
+                Answer(CheckLicence,
+                    Click(Wizard, "cmd2"),
+                    On(Registration, f => Register(f, true)),
+                    Click(ProductKeyScreen, "cmd2"),
+                    Click("Could Not Connect to the Licensing Server", "cmd0"),
+                    Close(StillExpired));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
             Assert.True(SharedGlobals.DemoMode);
+        }
+
+        [Fact]
+        public void AModuleWithASessionLogPushesItAndCarriesOn()
+        {
+            SharedGlobals.LogSessionActivity("Opened " + DataPath);
+            Answer(CheckLicence, Click(Wizard, "cmd0"), Close(StillExpired));
+            DateTime deadline = DateTime.Now.AddSeconds(10);
+            while (SharedGlobals.GetSessionLog() != "" && DateTime.Now < deadline)
+                System.Threading.Thread.Sleep(100);
+            Assert.Equal("", SharedGlobals.GetSessionLog());
+            Assert.Contains("|Opened " + DataPath + "\n", File.ReadAllText(ServiceRecords));
         }
 
         [Fact]
@@ -156,7 +183,7 @@ namespace IxneFen.Classes.Tests
             var sending = System.Diagnostics.Stopwatch.StartNew();
             Answer(() => SharedGlobals.SendBugReport(new InvalidOperationException("boom " + DataPath)), Click("Send Bug Report", "btnSend"));
             Assert.True(sending.Elapsed.TotalSeconds < 10, "the report waited " + sending.Elapsed);
-            string reports = File.ReadAllText(BugReports);
+            string reports = File.ReadAllText(ServiceRecords);
             Assert.Contains("AppName: Tax Master", reports);
             Assert.Contains("Error: boom " + DataPath, reports);
             Assert.Contains(">>>TRACE>>>", reports);
