@@ -102,7 +102,7 @@ namespace IxneFen.Classes
 					else
 					{
 						// no seniors and not blind
-						RetVal = 12900;
+						RetVal = 12950;
 					}
 					break;
 				case 1: //married filing jointly
@@ -136,7 +136,7 @@ namespace IxneFen.Classes
 					else
 					{
 						// no seniors and not blind
-						RetVal = 12900;
+						RetVal = 12950;
 					}
 					break;
 				case 3: //Head of Household
@@ -428,10 +428,10 @@ namespace IxneFen.Classes
 						RetVal = .24M;
 					else if (TaxableIncomeValue <= 215950)
 						RetVal = .32M;
-					else if (TaxableIncomeValue <= 539900)
+					else if (TaxableIncomeValue <= 323925)
 						RetVal = .35M;
 					else
-						// over 539900
+						// over 323925
 						RetVal = .37M;
 					break;
 
@@ -678,7 +678,7 @@ namespace IxneFen.Classes
 						RetVal = 215950;
 						break;
 					case 6:
-						RetVal = 539900;
+						RetVal = 323925;
 						break;
 				}
 			}
