@@ -78,19 +78,18 @@ namespace IxneFen.WebServices
 				if (!ReadRequest(stream, out head, out body))
 					return;
 				string origin = "http://localhost";
-				string[] requestLine = head.Split('\n')[0].Trim().Split(' ');
-				if (requestLine[0] == "CONNECT") {
+				if (head.StartsWith("CONNECT ")) {
 					// An https request: the tunnel ends here, and the stand-in is the server it names.
 					byte[] established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
 					stream.Write(established, 0, established.Length);
 					SslStream tls = new SslStream(stream);
 					tls.AuthenticateAsServer(_certificate, false, SslProtocols.Tls12, false);
 					stream = tls;
-					origin = "https://" + requestLine[1];
+					origin = "https://" + head.Split(' ')[1];
 					if (!ReadRequest(stream, out head, out body))
 						return;
-					requestLine = head.Split('\n')[0].Trim().Split(' ');
 				}
+				string[] requestLine = head.Split('\n')[0].Trim().Split(' ');
 				string method = requestLine[0];
 				Uri url = new Uri(requestLine[1].StartsWith("/") ? origin + requestLine[1] : requestLine[1]);
 				NameValueCollection query = HttpUtility.ParseQueryString(url.Query);

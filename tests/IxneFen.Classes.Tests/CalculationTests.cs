@@ -71,15 +71,12 @@ namespace IxneFen.Classes.Tests
                 {
                     decimal start = TaxEstimator.GetBracketStartingDollarValue(status, bracket);
                     if (start > 0)
+                    {
                         Assert.True(TaxEstimator.GetIncomeTaxAmount(start + 0.01m, status) >= TaxEstimator.GetIncomeTaxAmount(start, status), "status " + status + " at " + start);
-                }
-            // On both sides of each bracket's start, the marginal rate is the rate at which the tax grows.
-            for (int status = 0; status <= 3; status++)
-                for (int bracket = 1; bracket <= 6; bracket++)
-                {
-                    decimal start = TaxEstimator.GetBracketStartingDollarValue(status, bracket);
-                    foreach (decimal from in new[] { start - 100m, start + 1m })
-                        Assert.True(TaxEstimator.GetMarginalTaxBracket(from, status) == (TaxEstimator.GetIncomeTaxAmount(from + 100m, status) - TaxEstimator.GetIncomeTaxAmount(from, status)) / 100m, "status " + status + " at " + from);
+                        // On both sides of the start, the marginal rate is the rate at which the tax grows.
+                        foreach (decimal from in new[] { start - 100m, start + 1m })
+                            Assert.True(TaxEstimator.GetMarginalTaxBracket(from, status) == (TaxEstimator.GetIncomeTaxAmount(from + 100m, status) - TaxEstimator.GetIncomeTaxAmount(from, status)) / 100m, "status " + status + " at " + from);
+                    }
                 }
             Assert.Equal(1979m, TaxEstimator.GetIncomeTaxAmount(9850m, 4));
             Assert.Equal(3239m, TaxEstimator.GetIncomeTaxAmount(13450m, 4));
