@@ -21,11 +21,12 @@ namespace IxneFen.Classes
         readonly static decimal FINANCIAL_ACCURACY = (decimal)0.000001;
 
         /// <summary>
-        /// Step counter for the IRR Newton search. It is static, so every caller shares it.
-        /// IRR(double[], double) resets it to zero before each search, and the search stops when it
-        /// reaches 5000.
+        /// Step counter for the IRR Newton search. Each thread has its own, so searches on two
+        /// threads don't count each other's steps. IRR(double[], double) resets it to zero before
+        /// each search, and the search stops when it reaches 5000.
         /// </summary>
-        private static int _numberOfIterations = 0;
+        [ThreadStatic]
+        private static int _numberOfIterations;
 
         #endregion
 
@@ -686,8 +687,9 @@ namespace IxneFen.Classes
 
         private static bool HasConverged(double[] cashFlows, double estimatedReturnRate)
         {
-            // The 1e-5 tolerance is absolute, in cash-flow units.
-            if (Math.Abs(SumOfIRRPolynomial(cashFlows, estimatedReturnRate)) <= 1e-5)
+            // The 1e-5 tolerance is absolute, in cash-flow units. A rate out of bounds gives a sum
+            // of 0 but is no answer.
+            if (IsValidIterationBounds(estimatedReturnRate) && Math.Abs(SumOfIRRPolynomial(cashFlows, estimatedReturnRate)) <= 1e-5)
                 return true;
 
             return false;

@@ -299,6 +299,7 @@ namespace IxneFen.Classes {
 										currentStyle = formatStack.Pop();
 									else
 										currentStyle = FontStyle.None;
+									currentRunStyle = GetStyle(GetFont(currentFamily, currentSize, currentStyle), currentRunStyle.Brush);
 									currentLink = null;
 									currentText = null;
 									spaced = true;

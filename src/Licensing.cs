@@ -965,19 +965,25 @@ namespace IxneFen.Classes
 			WebRequest request = state.Request;
 			string sPostData = state.Data.ToString();
 
-			// End the operation
-			System.IO.Stream postStream = request.EndGetRequestStream(asynchronousResult);
+			try
+			{
+				// End the operation
+				System.IO.Stream postStream = request.EndGetRequestStream(asynchronousResult);
 
-			string strMyProductKey;
-			strMyProductKey = SharedGlobals.StripChars(SharedGlobals.ProductKey.ToUpper());
-			string postData = "cmd=push" + "&pkey=" + strMyProductKey + "&log=" + sPostData;
-			byte[] byteArray = Encoding.UTF8.GetBytes(postData);
+				string strMyProductKey;
+				strMyProductKey = SharedGlobals.StripChars(SharedGlobals.ProductKey.ToUpper());
+				string postData = "cmd=push" + "&pkey=" + strMyProductKey + "&log=" + WebUtility.UrlEncode(sPostData);
+				byte[] byteArray = Encoding.UTF8.GetBytes(postData);
 
-			// Write to the request stream.
-			postStream.Write(byteArray, 0, byteArray.Length);
-			postStream.Close();
+				// Write to the request stream.
+				postStream.Write(byteArray, 0, byteArray.Length);
+				postStream.Close();
 
-			ThreadPool.RegisterWaitForSingleObject(request.BeginGetResponse(SupportLogResponse, state).AsyncWaitHandle, ScanTimeoutCallback, state, 30 * 1000, true);
+				ThreadPool.RegisterWaitForSingleObject(request.BeginGetResponse(SupportLogResponse, state).AsyncWaitHandle, ScanTimeoutCallback, state, 30 * 1000, true);
+			}
+			catch
+			{
+			}
 
 		}
 
@@ -1002,7 +1008,7 @@ namespace IxneFen.Classes
 
 						if (responseText == "success")
 						{
-							SharedGlobals.ClearSessionLog();
+							SharedGlobals.ClearSessionLog(((RequestState20)result.AsyncState).Data.ToString());
 						}
 					}
 				}

@@ -1016,12 +1016,16 @@ namespace IxneFen.Classes {
                 StartingYear = selectedStartingYear;
                 adjustedYear = true;
             }
+            if (StartingYear > selectedEndingYear) {
+                StartingYear = selectedEndingYear;
+                adjustedYear = true;
+            }
             if (EndingYear > selectedEndingYear) {
                 EndingYear = selectedEndingYear;
                 adjustedYear = true;
             }
-            // This check runs after the end is clamped, so a start later than the series end moves
-            // the end up to match the start.
+            // A start later than the series end has been pulled back to its last year, so the end
+            // moves up to the start only within the series.
             if (EndingYear < StartingYear) {
                 EndingYear = StartingYear;
                 adjustedYear = true;

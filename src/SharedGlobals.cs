@@ -144,9 +144,9 @@ namespace IxneFen.Classes
         {
             string mimeType = "application/unknown";
             string ext = System.IO.Path.GetExtension(fileName).ToLower();
-            Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(ext);
-            if (regKey != null && regKey.GetValue("Content Type") != null)
-                mimeType = regKey.GetValue("Content Type").ToString();
+            using (Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(ext))
+                if (regKey != null && regKey.GetValue("Content Type") != null)
+                    mimeType = regKey.GetValue("Content Type").ToString();
             return mimeType;
         }
 
@@ -582,15 +582,15 @@ namespace IxneFen.Classes
         private const string m_LogFileName = @"\support.log";
 
         /// <summary>
-        /// Appends the whole in-memory buffer to the file but keeps the buffer, so each later call
-        /// appends those lines again. Failures are swallowed, so callers can't tell whether
-        /// anything was written.
+        /// Moves the in-memory buffer to the end of the file, so each line is saved once. Failures
+        /// are swallowed and keep the buffer, so callers can't tell whether anything was written.
         /// </summary>
         public static void SaveSessionLog()
         {
             try
             {
                 File.AppendAllText(m_AppLocalDataPath + m_LogFileName, sessionLog);
+                sessionLog = string.Empty;
             }
             catch (Exception)
             {
@@ -598,15 +598,20 @@ namespace IxneFen.Classes
             }
         }
 
-        public static void ClearSessionLog()
+        /// <summary>
+        /// Deletes the saved log and empties the buffer. Given the log that was pushed, the lines
+        /// logged after it was taken stay in the buffer.
+        /// </summary>
+        public static void ClearSessionLog(string pushedLog = null)
         {
             try
             {
                 // File.Delete does not throw when the file is missing. The buffer is cleared only
                 // if the delete succeeds, so a locked file leaves both the file and the buffer as
                 // they were.
+                string log = GetSessionLog();
                 File.Delete(m_AppLocalDataPath + m_LogFileName);
-                sessionLog = string.Empty;
+                sessionLog = pushedLog != null && log.StartsWith(pushedLog, StringComparison.Ordinal) ? log.Substring(pushedLog.Length) : string.Empty;
             }
             catch (Exception)
             {
@@ -758,8 +763,8 @@ namespace IxneFen.Classes
                         fs.Write(info, 0, readcnt);
                         readcnt = inputStream.Read(info, 0, 256);
                     }
-                    // This method closes the caller's input stream on success, so the stream can't
-                    // be reused afterwards.
+                    // This method closes the caller's input stream, also on failure, so the stream
+                    // can't be reused afterwards.
                     inputStream.Close();
                     fs.Close();
                     isSuccess = true;
@@ -768,6 +773,8 @@ namespace IxneFen.Classes
             catch
             {
                 isSuccess = false;
+                if (inputStream != null)
+                    inputStream.Close();
             }
 
             return isSuccess;
@@ -889,8 +896,7 @@ namespace IxneFen.Classes
 
         /// <summary>
         /// Writes into the user's Documents folder and overwrites any file with the same name. The
-        /// path is returned even when the write itself fails, because WriteStreamToFile reports
-        /// failure only through its result. The path is empty only if building it throws.
+        /// path is empty when the write fails or building it throws.
         /// </summary>
         public static string CopyResourceToUserMyDocumentsDirectory(string filename)
         {
@@ -898,7 +904,8 @@ namespace IxneFen.Classes
             try
             {
                 FilePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + filename;
-                WriteStreamToFile(GetResourceStream(filename), FilePath);
+                if (!WriteStreamToFile(GetResourceStream(filename), FilePath))
+                    FilePath = "";
             }
             catch
             {
@@ -987,7 +994,7 @@ namespace IxneFen.Classes
             f.ShowDialog();
             //Pass back Input Response
             string resp = f.InputResponse;
-            f.Close();
+            f.Dispose();
             return resp;
         }
 
@@ -995,13 +1002,22 @@ namespace IxneFen.Classes
 
         #region " Using the Registry "
         // -- Using the Registry ---------------------------------------------------------------
+        /// <summary>
+        /// Opens SOFTWARE\company\name, creating the path if needed, and closes the keys above it.
+        /// </summary>
+        private static RegistryKey CreateCompanySubKey(string name)
+        {
+            using (RegistryKey Folder_Key = m_BASEKEY.CreateSubKey(m_KEYFOLDER))
+            using (RegistryKey Company_Key = Folder_Key.CreateSubKey(m_KEYCOMPANY))
+                return Company_Key.CreateSubKey(name);
+        }
+
         public static void DeleteRegistryKey(string KeyValue)
         {
             // CreateSubKey opens the key, creating the SOFTWARE\company\program path if needed.
             // DeleteValue throws when the named value doesn't exist.
-            RegistryKey Reg_Key = m_BASEKEY.CreateSubKey(m_KEYFOLDER).CreateSubKey(m_KEYCOMPANY).CreateSubKey(m_KEYPROGRAM);
-            Reg_Key.DeleteValue(KeyValue);
-            Reg_Key.Close();
+            using (RegistryKey Reg_Key = CreateCompanySubKey(m_KEYPROGRAM))
+                Reg_Key.DeleteValue(KeyValue);
         }
 
 
@@ -1012,10 +1028,7 @@ namespace IxneFen.Classes
         /// </summary>
         public static string ReadRegistry(string KeyValue, string DefaultValue)
         {
-            RegistryKey Reg_Key = m_BASEKEY;
-            Reg_Key = Reg_Key.CreateSubKey(m_KEYFOLDER);
-            Reg_Key = Reg_Key.CreateSubKey(m_KEYCOMPANY);
-            Reg_Key = Reg_Key.CreateSubKey(m_KEYPROGRAM);
+            RegistryKey Reg_Key = CreateCompanySubKey(m_KEYPROGRAM);
             // When the value is absent, DefaultValue is returned. A null default makes ToString
             // throw.
             string regValue = Reg_Key.GetValue(KeyValue, DefaultValue).ToString();
@@ -1025,7 +1038,7 @@ namespace IxneFen.Classes
 
         public static void WriteRegistry(string KeyName, string KeyValue)
         {
-            RegistryKey Reg_Key = m_BASEKEY.CreateSubKey(m_KEYFOLDER).CreateSubKey(m_KEYCOMPANY).CreateSubKey(m_KEYPROGRAM);
+            RegistryKey Reg_Key = CreateCompanySubKey(m_KEYPROGRAM);
             Reg_Key.SetValue(KeyName, KeyValue);
             Reg_Key.Close();
         }
@@ -1037,7 +1050,7 @@ namespace IxneFen.Classes
         /// </summary>
         public static object ReadPreference(string KeyName, object DefaultValue)
         {
-            RegistryKey Reg_Key = m_BASEKEY.CreateSubKey(m_KEYFOLDER).CreateSubKey(m_KEYCOMPANY).CreateSubKey(m_KEYPREFERENCES);
+            RegistryKey Reg_Key = CreateCompanySubKey(m_KEYPREFERENCES);
             object PrefValue = Reg_Key.GetValue(KeyName, DefaultValue);
             Reg_Key.Close();
             return PrefValue;
@@ -1045,7 +1058,7 @@ namespace IxneFen.Classes
 
         public static void WritePreference(string KeyName, object Value)
         {
-            RegistryKey Reg_Key = m_BASEKEY.CreateSubKey(m_KEYFOLDER).CreateSubKey(m_KEYCOMPANY).CreateSubKey(m_KEYPREFERENCES);
+            RegistryKey Reg_Key = CreateCompanySubKey(m_KEYPREFERENCES);
             // The registry value kind is inferred from the runtime type of Value, so an int is
             // stored as DWORD and a string as REG_SZ.
             Reg_Key.SetValue(KeyName, Value);
@@ -1099,6 +1112,7 @@ namespace IxneFen.Classes
             frmSubmitError f = new frmSubmitError();
             f.BugTrace = "Error: " + ex.Message + System.Environment.NewLine + ">>>TRACE>>>" + System.Environment.NewLine + ex.StackTrace;
             f.ShowDialog();
+            f.Dispose();
         }
 
         #endregion

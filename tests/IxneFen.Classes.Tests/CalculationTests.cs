@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Threading.Tasks;
 using IxneFen.Classes;
 using Xunit;
 
@@ -37,6 +38,16 @@ namespace IxneFen.Classes.Tests
             Assert.Equal(0.1m, Math.Round(Financial.IRR(new[] { -1000m, 100m, 100m, 1100m }), 5));
             Assert.Equal(0, Financial.IRR(new[] { 100.0, -110.0 }));
             Assert.Equal(0, Financial.IRR(new[] { -100.0 }));
+        }
+
+        [Fact]
+        public void IrrSearchesOnTwoThreadsAtOnceCountOnlyTheirOwnSteps()
+        {
+            // No rate that the search reaches fits these flows, so each search takes all 5000 steps.
+            Task<bool> noAnswer = Task.Run(() => Enumerable.Range(0, 100).All(i => Financial.IRR(new[] { -7.0, 4, 8, -6 }, 0.2) == 0));
+            while (!noAnswer.IsCompleted)
+                Assert.Equal(0.1, Financial.IRR(new[] { -100.0, 110.0 }, 0.9), 6);
+            Assert.True(noAnswer.Result);
         }
 
         [Fact]
@@ -160,6 +171,10 @@ namespace IxneFen.Classes.Tests
             Assert.True(market.CalculateStatistics("DJIA", 1900, 3000));
             Assert.Equal(1929, market.ValidatedStartingYear);
             Assert.Equal(market.GetEndingYear("DJIA"), market.ValidatedEndingYear);
+            // A start after the series is pulled back to its last year.
+            Assert.True(market.CalculateStatistics("DJIA", 3000, 3000));
+            Assert.Equal(market.GetEndingYear("DJIA"), market.ValidatedStartingYear);
+            Assert.Equal(1, market.NumberOfYearsSelected);
             Assert.Throws<Exception>(() => market.GetStartingYear("djia"));
             Assert.Equal("Dow Jones Industrials", market.MHIndexList[0].ToString());
             Assert.Equal(1929, market.GetStartingYear(market.MHIndexList[0]));

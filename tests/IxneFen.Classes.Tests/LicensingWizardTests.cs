@@ -116,6 +116,7 @@ namespace IxneFen.Classes.Tests
             free.Stop();
             IWebProxy proxy = WebRequest.DefaultWebProxy;
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+            SharedGlobals.LogSessionActivity("Opened");
             try
             {
                 Answer(CheckLicence,
@@ -124,12 +125,15 @@ namespace IxneFen.Classes.Tests
                     Click(ProductKeyScreen, "cmd2"),
                     Click("Could Not Connect to the Licensing Server", "cmd0"),
                     Close(StillExpired));
+                // The support log's push fails at once; the module carries on and keeps the log.
+                System.Threading.Thread.Sleep(1000);
             }
             finally
             {
                 WebRequest.DefaultWebProxy = proxy;
             }
             Assert.True(SharedGlobals.DemoMode);
+            Assert.EndsWith("|Opened\n", SharedGlobals.GetSessionLog());
         }
 
         [Fact]
