@@ -79,59 +79,59 @@ namespace IxneFen.Classes
         /// </summary>
         private string getAppIndexFromSelection()
         {
-            String AppName = "1";
+            String AppIndex = "1";
             switch (cbModule.SelectedIndex)
             {
                 case 0:
-                    AppName = "1";
+                    AppIndex = "1";
                     break;
                 case 1:
-                    AppName = "2";
+                    AppIndex = "2";
                     break;
                 case 2:
-                    AppName = "3";
+                    AppIndex = "3";
                     break;
                 case 3:
-                    AppName = "4";
+                    AppIndex = "4";
                     break;
                 case 4:
-                    AppName = "5";
+                    AppIndex = "5";
                     break;
                 case 5:
-                    AppName = "6";
+                    AppIndex = "6";
                     break;
                 case 6:
-                    AppName = "7";
+                    AppIndex = "7";
                     break;
                 case 7:
-                    AppName = "8";
+                    AppIndex = "8";
                     break;
                 case 8:
-                    AppName = "9";
+                    AppIndex = "9";
                     break;
                 case 9:
-                    AppName = "A";
+                    AppIndex = "A";
                     break;
                 case 10:
-                    AppName = "D";
+                    AppIndex = "D";
                     break;
                 case 11:
-                    AppName = "E";
+                    AppIndex = "E";
                     break;
                 case 12:
-                    AppName = "G";
+                    AppIndex = "G";
                     break;
                 case 13:
-                    AppName = "I";
+                    AppIndex = "I";
                     break;
                 case 14:
-                    AppName = "Y";
+                    AppIndex = "Y";
                     break;
                 case 15:
-                    AppName = "Z";
+                    AppIndex = "Z";
                     break;
             }
-            return AppName;
+            return AppIndex;
         }
 
         /// <summary>
