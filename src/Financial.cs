@@ -18,7 +18,7 @@ namespace IxneFen.Classes
         /// ArgumentException, which RATE catches and answers by retrying with a larger guess.
         /// </summary>
         const int FINANCIAL_MAX_ITERATIONS = 100;
-        readonly static decimal FINANCIAL_ACCURACY = (decimal)0.000001;
+        readonly static decimal FINANCIAL_ACCURACY = 0.000001M;
 
         /// <summary>
         /// Step counter for the IRR Newton search. Each thread has its own, so searches on two
@@ -76,7 +76,7 @@ namespace IxneFen.Classes
 
         public static decimal PV(decimal rate, int nper, decimal pmt, decimal fv, int type)
         {
-            return Convert.ToDecimal(PV(Convert.ToDouble(rate), (int)nper, Convert.ToDouble(pmt), Convert.ToDouble(fv), type));
+            return Convert.ToDecimal(PV(Convert.ToDouble(rate), nper, Convert.ToDouble(pmt), Convert.ToDouble(fv), type));
         }
         /// <summary>
         /// Solves pv * (1+rate)^nper + pmt * (1+rate*type) * fvifa + fv = 0 for pv. Example: rate
@@ -122,7 +122,7 @@ namespace IxneFen.Classes
 
         public static decimal FV(decimal rate, int nper, decimal pmt, decimal pv, int type)
         {
-            return Convert.ToDecimal(FV(Convert.ToDouble(rate), (int)nper, Convert.ToDouble(pmt), Convert.ToDouble(pv), type));
+            return Convert.ToDecimal(FV(Convert.ToDouble(rate), nper, Convert.ToDouble(pmt), Convert.ToDouble(pv), type));
         }
         public static double FV(double rate, int nper, double pmt, double pv, int type)
         {
@@ -674,7 +674,7 @@ namespace IxneFen.Classes
                 {
                     for (int i = 1; i < cashFlows.Length; i++)
                     {
-                        DerivativeSum = DerivativeSum + ((cashFlows[i] * (double)i) / Pow((1 + estimatedReturnRate), (i + 1)));
+                        DerivativeSum = DerivativeSum + ((cashFlows[i] * i) / Pow((1 + estimatedReturnRate), (i + 1)));
                     }
                 }
             }

@@ -89,7 +89,7 @@ namespace IxneFen.Classes {
 		public void Load(IContainer container, System.IO.FileStream stream) {
 			string currentFamily = "Arial";
 			// Base size 3 is an index into the size table, giving 12 points initially.
-			float currentSize = (float) _baseFontSize;
+			float currentSize = _baseFontSize;
 			FontStyle currentStyle = FontStyle.None;
 			Color currentColor = Colors.Black;
 			Style currentRunStyle = GetStyle(GetFont(currentFamily, currentSize, currentStyle), GetBrush(currentColor));

@@ -562,7 +562,6 @@ namespace IxneFen.Classes
                 // without a trailing separator.
                 string fullPath = m_AppLocalDataPath + m_LogFileName;
                 string oldlog = string.Empty;
-                string timestamp = string.Empty;
                 if (File.Exists(fullPath))
                 {
                     StreamReader logText = File.OpenText(fullPath);
@@ -669,8 +668,7 @@ namespace IxneFen.Classes
         {
             // All calculations are based upon age
 
-            decimal maxAttain = income * GetMaxCoverageFactor(age);
-            return maxAttain;
+            return income * GetMaxCoverageFactor(age);
         }
 
         /// <summary>
@@ -701,7 +699,7 @@ namespace IxneFen.Classes
 
             foreach (char c in Path.GetInvalidFileNameChars())
             {
-                FileName = FileName.Replace(c, Convert.ToChar("_"));
+                FileName = FileName.Replace(c, '_');
             }
 
             return FileName;
@@ -723,7 +721,7 @@ namespace IxneFen.Classes
             }
             catch
             {
-                return (Stream)null;
+                return null;
             }
         }
 
@@ -734,7 +732,6 @@ namespace IxneFen.Classes
         public static MemoryStream convertStringToStream(string inputString)
         {
             MemoryStream outstream = new MemoryStream();
-            StreamReader sr = new StreamReader(outstream, Encoding.ASCII);
             Byte[] BA_Input = Encoding.ASCII.GetBytes(inputString);
             for (int i = 0; i <= BA_Input.Length - 1; i += 1)
             {

@@ -168,8 +168,7 @@ namespace IxneFen.Classes
 		/// </summary>
 		public static double GetPersonalExemption(int QtyClaimed, double TaxableIncomeValue, int FilingStatusIndex)
 		{
-			double RetVal = 0;
-			return RetVal;
+			return 0;
 		}
 
 		/// <summary>
