@@ -677,9 +677,9 @@ namespace IxneFen.Classes
         /// </summary>
         public static decimal TestForZero(decimal input)
         {
-            // The threshold matches NearZero. Values strictly below half a cent either way become
-            // 0, so 0.0048 and -0.0048 give 0, while 0.0049 and 0.005 are returned unchanged.
-            if (System.Math.Abs(input) < 0.0049m)
+            // Values strictly below half a cent either way become 0, so 0.0048 and -0.0048 give
+            // 0, while 0.0049 and 0.005 are returned unchanged.
+            if (System.Math.Abs(input) < NearZero)
             {
                 return 0;
             }

@@ -1160,8 +1160,7 @@ namespace IxneFen.Classes
 			for (int indexper = 0; indexper < NumberOfYears; indexper++)
 			{
 				DataRow dr = dtInflationTaxBracket.NewRow();
-				// The starting year is a literal here rather than TAXTABLEYEAR.
-				dr[0] = 2022 + indexper;
+				dr[0] = TAXTABLEYEAR + indexper;
 				dr[1] = PV_LowestTaxBracket;
 				dr[2] = PV_Bracket2;
 				dr[3] = PV_Bracket3;
